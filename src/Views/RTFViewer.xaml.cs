@@ -1,0 +1,52 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace NS_3D_Projection.Views
+{
+    /// <summary>
+    /// Interaction logic for RTFViewer.xaml
+    /// </summary>
+    public partial class RTFViewer : Window
+    {
+        public RTFViewer(string p_strFilename)
+        {
+            InitializeComponent();
+            // The help file is resolved next to the executable, not from the current directory.
+            string strFilename = System.Windows.Forms.Application.StartupPath + "\\" + p_strFilename; ;
+            try
+            {
+                // Loading into the selection of an empty document inserts the whole RTF file.
+                rtfBox.Selection.Load(new System.IO.FileStream(strFilename,
+                                    System.IO.FileMode.Open,
+                                     System.IO.FileAccess.Read, System.IO.FileShare.Read),
+                        System.Windows.DataFormats.Rtf);
+            }
+            catch (Exception ex)
+            {
+                string strErrors = ex.Message;
+                rtfBox.Selection.Text = "Unable to locate help file.";
+            }
+        }
+
+        void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            // Owner is assigned after construction and before Show, so it can be checked here in
+            // Loaded.
+            if (this.Owner != null)
+                this.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+        }
+
+        private void Window_MouseDown(object sender, MouseButtonEventArgs e)
+        {
+            if (e.ChangedButton == System.Windows.Input.MouseButton.Left)
+                this.DragMove();
+        }
+
+        private void ButtonClose_Click(object sender, RoutedEventArgs e)
+        {
+            base.Close();
+        }
+    }
+}
