@@ -22,15 +22,14 @@ namespace NS_3D_Projection
                 if (e.Args.Length == 1)
                 {
                     App.cmdLineArgs = e.Args;
-
-                    // Only an exactly-one-argument start sets logLocation. Otherwise it stays
-                    // null, and LogFileName becomes just "UnhandledException.log", relative to the
-                    // current directory. Create makes only the AppData root folder, not the
-                    // subfolders added below.
-                    App.logLocation = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData, System.Environment.SpecialFolderOption.Create);
-                    App.logLocation += "\\Agilent\\3DImageViewer\\";
                 }
             }
+
+            // Every start logs into this folder. Create makes only the AppData root folder, so
+            // the subfolders added below are made here.
+            App.logLocation = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData, System.Environment.SpecialFolderOption.Create);
+            App.logLocation += "\\Agilent\\3DImageViewer\\";
+            Directory.CreateDirectory(App.logLocation);
 
             AppDomain currentDomain = AppDomain.CurrentDomain;
             // This is registered before StartupUri is set, so it also catches errors from loading

@@ -68,6 +68,7 @@ namespace NS_3D_Projection
             }
 
 			// Manual load of a prebuilt so update author and recent files used
+			m_wndMain.m_gen5XMLPath = m_selectedGen5XMLPath;
 			m_wndMain.UpdatePrefsAndRecentFilesUsed(loader);
 
 			// If the user has changed load channel selections, save those.

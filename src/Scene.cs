@@ -468,11 +468,11 @@ namespace NS_3D_Projection
             }
 
             double refractiveMagnification = 1.0;
-            if (info.RefractionCorrectionSelected == LoadOption.On)
+            if (info.RefractionCorrectionSelected == LoadOption.Auto)
             {
                 // Z spacing is scaled by the ratio of the sample and immersion refractive indices.
-                // For example, 1.45 / 1.33 ≈ 1.09 stretches Z by about 9 %. Any other option
-                // leaves the ratio at 1.
+                // For example, 1.45 / 1.33 ≈ 1.09 stretches Z by about 9 %. Custom takes the
+                // user's indices, and Off leaves the ratio at 1.
                 refractiveMagnification = info.RefrIndexSample / info.RefrIndexImmersion;
             }
             else if (info.RefractionCorrectionSelected == LoadOption.Custom)

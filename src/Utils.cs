@@ -333,7 +333,7 @@ namespace NS_3D_Projection
                     string strPRDName = "";
                     switch (p_eFeature)
                     {
-                        case EnumFeature.CellCount:
+                        case EnumFeature.eCellCount:
                             strPRDName = "Cell Count";
                             break;
                     }

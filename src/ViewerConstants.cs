@@ -76,6 +76,18 @@ namespace NS_3D_Projection
         public const string             imageOK = "ImageOk";
         public const string             imageMissing = "MissingOrBadImageString";
         public const string             openGLVersion = "OpenGL version string:";
+        /// <summary>
+        /// A capabilities report equal to this tells that the graphics hardware cannot render.
+        /// </summary>
+        public const string             OPENGL_HARDWARE_NOT_SUPPORTED = "OpenGL hardware not supported";
+
+        /// <summary>
+        /// Titles of the messages shown to the user.
+        /// </summary>
+        public static class Resources
+        {
+            public const string         ErrorManuaLoadInit = "Unable to start the load";
+        }
 
         /// <summary>
         /// These must equal VTK's scalar type codes, since image data is tagged with them; a wrong

@@ -740,7 +740,7 @@ namespace NS_3D_Projection
                                                 // Color and visibility replicated to avoid any future mess with translation of imaging system channel
                                                 // to viewer scene channel....reduces code complexity from running tests on some imaging channel designation that has
                                                 // to be translated to the scene channel designation
-                                                Color colorSolnefen = Color.FromArgb((int)(2.55 * red), (int)(2.55 * green), (int)(2.55 * blue));
+                                                Color colorSolnefen = Color.FromArgb((int)Math.Round(2.55 * red), (int)Math.Round(2.55 * green), (int)Math.Round(2.55 * blue));
                                                 Gen5ChannelStatus gen5ChannelStatus = new Gen5ChannelStatus(colorSolnefen, channelSelectionStatus == 1);
                                                 channelsGen5Status.Add(gen5ChannelStatus);
 

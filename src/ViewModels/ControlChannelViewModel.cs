@@ -5,7 +5,7 @@ using System.Windows.Media;
 
 namespace NS_3D_Projection.ViewModels
 {
-    internal class ControlChannelViewModel : ViewModelBase
+    internal class ControlChannelViewModel : NotifyPropertyChanged
     {
         internal Scene theScene;
         internal Volume thisVolume;

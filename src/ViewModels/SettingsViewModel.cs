@@ -1,6 +1,6 @@
 namespace NS_3D_Projection.ViewModels
 {
-    internal class SettingsViewModel : ViewModelBase
+    internal class SettingsViewModel : NotifyPropertyChanged
     {
         /// <summary>
         /// Six slots, all null until filled; nothing in this class creates them.
@@ -16,7 +16,7 @@ namespace NS_3D_Projection.ViewModels
     /// <summary>
     /// One channel's name, visibility and selection, each raising change notification for binding.
     /// </summary>
-    internal class ChannelValues : ViewModelBase
+    internal class ChannelValues : NotifyPropertyChanged
     {
         string _Name;
         public string Name
