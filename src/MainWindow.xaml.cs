@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
 using Kitware.VTK;
 using NS_3D_Projection.ViewModels;
 
@@ -22,6 +25,7 @@ namespace NS_3D_Projection
         private ViewerStartupInfo m_startupInfo;
         private List<ControlChannelViewModel> m_channelModels = new List<ControlChannelViewModel>();
         private string m_author;
+        private Views.VideoSettings m_videoSettings;
 
         /// <summary>
         /// Path of the image set's XML file; ManualLoadWindow hands over the one it selected.
@@ -194,6 +198,127 @@ namespace NS_3D_Projection
                 ChannelPanel.Children.Add(control);
                 m_channelModels.Add(model);
             }
+            ShowCommands(true);
+        }
+
+        /// <summary>
+        /// Enables the scene's commands, or not, and shows the scene's state in them.
+        /// </summary>
+        private void ShowCommands(bool p_enabled)
+        {
+            CommandBar.IsEnabled = p_enabled;
+            ToggleSliceX.IsChecked = m_scene.SliceWidgetXOn;
+            ToggleSliceY.IsChecked = m_scene.SliceWidgetYOn;
+            ToggleSliceZ.IsChecked = m_scene.SliceWidgetZOn;
+            ToggleBox.IsChecked = m_scene.BoundingBoxOn;
+            ToggleAxes.IsChecked = m_scene.OrientationAxesOn;
+            TextZZoom.Text = m_scene.ZZoom.ToString();
+        }
+
+        private void ToggleSlice_Click(object sender, RoutedEventArgs e)
+        {
+            int axis = Convert.ToInt32(((ToggleButton)sender).Tag);
+            bool on = ((ToggleButton)sender).IsChecked == true;
+            if (axis == 0)
+                m_scene.SliceWidgetXOn = on;
+            else if (axis == 1)
+                m_scene.SliceWidgetYOn = on;
+            else
+                m_scene.SliceWidgetZOn = on;
+            m_scene.SliceWidgetOn(axis, on);
+        }
+
+        private void ToggleBox_Click(object sender, RoutedEventArgs e)
+        {
+            m_scene.BoundingBoxOn = ToggleBox.IsChecked == true;
+            m_scene.ShowBoundingBox(m_scene.BoundingBoxOn);
+        }
+
+        private void ToggleAxes_Click(object sender, RoutedEventArgs e)
+        {
+            m_scene.OrientationAxesOn = ToggleAxes.IsChecked == true;
+            m_scene.ShowOrientationAxes(m_scene.OrientationAxesOn);
+        }
+
+        private void ButtonView_Click(object sender, RoutedEventArgs e)
+        {
+            m_scene.SetPerspective(Enum.Parse<ViewerConsts.ScenePerspective>((string)((Button)sender).Tag));
+        }
+
+        private void TextZZoom_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Enter)
+                ApplyZZoom();
+        }
+
+        private void ButtonZZoom_Click(object sender, RoutedEventArgs e)
+        {
+            ApplyZZoom();
+        }
+
+        /// <summary>
+        /// Stretches Z by the percentage typed; anything else shows the current one again.
+        /// </summary>
+        private void ApplyZZoom()
+        {
+            if (int.TryParse(TextZZoom.Text, out int zoom) && zoom > 0)
+            {
+                m_scene.ZZoom = zoom;
+                m_scene.UpdateZZoom();
+            }
+            TextZZoom.Text = m_scene.ZZoom.ToString();
+        }
+
+        private void ButtonAutoAll_Click(object sender, RoutedEventArgs e)
+        {
+            m_scene.AutoAdjustAll();
+            foreach (ControlChannelViewModel model in m_channelModels)
+                model.RefreshFromSource();
+        }
+
+        private void ButtonResetAll_Click(object sender, RoutedEventArgs e)
+        {
+            m_scene.ResetAll();
+            foreach (ControlChannelViewModel model in m_channelModels)
+                model.RefreshFromSource();
+        }
+
+        private void ButtonScreenShot_Click(object sender, RoutedEventArgs e)
+        {
+            m_scene.ScreenShot();
+        }
+
+        /// <summary>
+        /// Records a spinning movie as the video settings say, until done or canceled.
+        /// </summary>
+        private void ButtonRecord_Click(object sender, RoutedEventArgs e)
+        {
+            Microsoft.Win32.SaveFileDialog dlg = new Microsoft.Win32.SaveFileDialog();
+            dlg.Title = "Save Movie";
+            dlg.Filter = "AVI movies (*.avi)|*.avi";
+            if (dlg.ShowDialog(this) != true)
+                return;
+            string movieFile = dlg.FileName;
+
+            m_scene.VideoHiResOption = m_prefs.VideoInHiRes;
+            m_scene.VideoSpinAxis = m_prefs.VideoAxisOfRotation;
+            CancellationTokenSource tokenSource = new CancellationTokenSource();
+            Task taskMovie = new Task(() => m_scene.RecordVideoAsync(movieFile, tokenSource.Token));
+            new MsgBox("Recording the movie...", "Cancel").ShowDialogAsWaitTask(this, taskMovie, tokenSource);
+        }
+
+        /// <summary>
+        /// Shows or hides the video settings, one window kept while it is open; its choices go
+        /// into the preferences.
+        /// </summary>
+        private void ButtonVideoSettings_Click(object sender, RoutedEventArgs e)
+        {
+            if (m_videoSettings == null)
+            {
+                m_videoSettings = new Views.VideoSettings(this, ref m_prefs);
+                m_videoSettings.Closed += (s, a) => m_videoSettings = null;
+            }
+            m_videoSettings.ToggleView();
         }
 
         /// <summary>
@@ -203,6 +328,7 @@ namespace NS_3D_Projection
         {
             ChannelPanel.Children.Clear();
             m_channelModels.Clear();
+            ShowCommands(false);
             if (m_scene.VolumeChannels == null)
                 return;
             // A canceled load leaves the volumes it did not reach empty

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using NS_3D_Projection.ViewModels;
 
 namespace NS_3D_Projection.Views
 {
@@ -25,7 +26,8 @@ namespace NS_3D_Projection.Views
         /// <param name="e"></param>
         private void BlackValue_TextChanged(object sender, TextChangedEventArgs e)
         {
-
+            if (TypedValue(sender, out double value))
+                Model.BlackPoint = value;
         }
 
         /// <summary>
@@ -35,7 +37,8 @@ namespace NS_3D_Projection.Views
         /// <param name="e"></param>
         private void GammaValue_TextChanged(object sender, TextChangedEventArgs e)
         {
-
+            if (TypedValue(sender, out double value))
+                Model.GammaValue = value;
         }
 
         /// <summary>
@@ -45,7 +48,24 @@ namespace NS_3D_Projection.Views
         /// <param name="e"></param>
         private void WhiteValue_TextChanged(object sender, TextChangedEventArgs e)
         {
+            if (TypedValue(sender, out double value))
+                Model.WhitePoint = value;
+        }
 
+        /// <summary>
+        /// The channel's view model, set as this control's DataContext
+        /// </summary>
+        private ControlChannelViewModel Model => DataContext as ControlChannelViewModel;
+
+        /// <summary>
+        /// A number the user typed into the box; the view model's own updates of the box are not
+        /// applied again.
+        /// </summary>
+        private bool TypedValue(object p_sender, out double p_value)
+        {
+            TextBox box = (TextBox)p_sender;
+            p_value = 0;
+            return box.IsKeyboardFocused && Model != null && double.TryParse(box.Text, out p_value);
         }
     }
 }
