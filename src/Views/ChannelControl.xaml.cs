@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using NS_3D_Projection.ViewModels;
@@ -17,6 +18,41 @@ namespace NS_3D_Projection.Views
             // Must run first: it builds the XAML tree, fills named fields such as CheckBoxShow and
             // FullColor, and hooks up the three TextChanged handlers.
             InitializeComponent();
+            DataContextChanged += (sender, e) =>
+            {
+                Model.PropertyChanged += Model_PropertyChanged;
+                ShowValues();
+            };
+        }
+
+        private void Model_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            ShowValues();
+        }
+
+        /// <summary>
+        /// Leaving a box shows the value the view model kept, clamped to its range
+        /// </summary>
+        private void Value_IsKeyboardFocusedChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            ShowValues();
+        }
+
+        /// <summary>
+        /// Shows the channel's black point, gamma and white point in the boxes the user is not
+        /// typing in.
+        /// </summary>
+        private void ShowValues()
+        {
+            ShowValue(TextBlack, Model.BlackPoint, "F0");
+            ShowValue(TextGamma, Model.GammaValue, "F2");
+            ShowValue(TextWhite, Model.WhitePoint, "F0");
+        }
+
+        private static void ShowValue(TextBox p_box, double p_value, string p_format)
+        {
+            if (!p_box.IsKeyboardFocused)
+                p_box.Text = p_value.ToString(p_format);
         }
 
         /// <summary>
@@ -58,14 +94,14 @@ namespace NS_3D_Projection.Views
         private ControlChannelViewModel Model => DataContext as ControlChannelViewModel;
 
         /// <summary>
-        /// A number the user typed into the box; the view model's own updates of the box are not
-        /// applied again.
+        /// A number the user typed into the box; the values ShowValues puts in are not applied
+        /// again.
         /// </summary>
         private bool TypedValue(object p_sender, out double p_value)
         {
             TextBox box = (TextBox)p_sender;
             p_value = 0;
-            return box.IsKeyboardFocused && Model != null && double.TryParse(box.Text, out p_value);
+            return box.IsKeyboardFocused && double.TryParse(box.Text, out p_value);
         }
     }
 }
