@@ -172,10 +172,7 @@ namespace NS_3D_Projection
             Task taskLoad = new Task(() => { loaded = m_scene.LoadVolumeAsync(ref info, true, tokenSource.Token); });
             new MsgBox("Loading " + info.ExptName + "...", "Cancel").ShowDialogAsWaitTask(this, taskLoad, tokenSource);
             if (taskLoad.IsFaulted)
-            {
-                loaded = false;
                 m_logger.DisplayErrorText(taskLoad.Exception.ToString());
-            }
             if (!loaded)
             {
                 ClearScene();
