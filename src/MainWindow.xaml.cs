@@ -314,6 +314,7 @@ namespace NS_3D_Projection
             {
                 m_videoSettings = new Views.VideoSettings(this, ref m_prefs);
                 m_videoSettings.Closed += (s, a) => m_videoSettings = null;
+                m_videoSettings.HideWindow();
             }
             m_videoSettings.ToggleView();
         }
