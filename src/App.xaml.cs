@@ -69,7 +69,7 @@ namespace NS_3D_Projection
             NS_3D_Projection.Utils.DisplayMessage(strLocalDisplay + strFileLocations, "Unhandled Application Exception");
 
 
-            using (FileStream LogFileStream = System.IO.File.OpenWrite(LogFileName))
+            using (FileStream LogFileStream = System.IO.File.Create(LogFileName))
             {
                 // Write exception message
                 try
@@ -98,8 +98,8 @@ namespace NS_3D_Projection
                 }
 
                 // Get the call stack
-                var stackTrace = new System.Diagnostics.StackTrace();
-                // This is the stack of this handler at the time it runs, not e.StackTrace.
+                var stackTrace = new System.Diagnostics.StackTrace(e);
+                // This is the exception's stack, from where it was thrown, not this handler's.
                 var stackFrames = stackTrace.GetFrames();
 
                 // Output the frames

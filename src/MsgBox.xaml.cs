@@ -364,13 +364,13 @@ namespace NS_3D_Projection
             {
                 // This will throw a OperationCanceledException to the caller if a long running operation is currently taking place.
                 tokenSrcWorkerTaskCancel.Cancel();
-                // Awaiting a canceled task throws OperationCanceledException; other task
-                // exceptions are not caught here.
+                // Awaiting a canceled task throws OperationCanceledException, a faulted one its
+                // own exception; the caller reads the task's outcome once the box closes.
                 await workerTask;
             }
-            catch (OperationCanceledException)
+            catch (Exception)
             {
-                // We got canceled, so just forfeit waiting for task. Just break out and cleanup
+                // We got canceled or the task failed, so just forfeit waiting for task. Just break out and cleanup
             }
         }
     }

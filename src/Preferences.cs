@@ -44,8 +44,8 @@ namespace NS_3D_Projection
             dTop	= 10;
             dLeft	= 10;
             dWidth	= 850;
-            // The default window is taller than it is wide.
-            dHeight = 1500;
+            // The default window is taller than it is wide, as far as the screen's work area allows.
+            dHeight = Math.Min(1500, SystemParameters.WorkArea.Height - dTop);
             HideLoadOptionsOnStartup = false;
             VideoInHiRes = true;
 

@@ -214,9 +214,10 @@ namespace NS_3D_Projection
             // No asynch stuff here; just do it.
             if (taskImageAdjust != null)
             {
-                // The message is only logged. The auto adjust still runs synchronously, even while
-                // a worker task may be rebuilding a LUT.
+                // The auto adjust is dropped while a worker task rebuilds a LUT, so two threads
+                // never change the same transfer function.
                 logToFile.DisplayErrorText("Ill-fated attempt to auto adjust channel settings while worker was processing a change...");
+                return;
             }
             VolumeChannels[channelIndex].AutoAdjust();
             RebuildLUT(channelIndex);
@@ -228,6 +229,7 @@ namespace NS_3D_Projection
             if (taskImageAdjust != null)
             {
                 logToFile.DisplayErrorText("Ill-fated attempt to auto adjust channel settings while worker was processing a change...");
+                return;
             }
             // Each channel is auto adjusted and its LUT rebuilt in turn. There is a single render
             // at the end, so intermediate states are never shown.
@@ -244,6 +246,7 @@ namespace NS_3D_Projection
             if (taskImageAdjust != null)
             {
                 logToFile.DisplayErrorText("Ill-fated attempt to auto adjust channel settings while worker was processing a change...");
+                return;
             }
             // Reset restores each channel's stored reset values, which LoadVolumeAsync sets to 0
             // through 255 or 0 through DynamicRange with gamma 1. The LUTs are rebuilt from those
@@ -385,7 +388,7 @@ namespace NS_3D_Projection
             // Make the Y image slice widget
             WidgetPlaneY = vtkImagePlaneWidget.New();
             WidgetPlaneY.SetInputConnection(vtkImgInfo.GetOutputPort());
-            WidgetPlaneY.SetPlaneOrientationToXAxes();
+            WidgetPlaneY.SetPlaneOrientationToYAxes();
             WidgetPlaneY.SetLeftButtonAction(WidgetPlaneY.GetMiddleButtonAction());
             WidgetPlaneY.SetMarginSizeX(0);
             WidgetPlaneY.SetMarginSizeY(0);
@@ -698,11 +701,11 @@ namespace NS_3D_Projection
                 for (int i = 0; i < sourceBins; i++)
                 {
                     currentValue += (int)histObj.GetTuple1(i);
-                    // When i reaches a multiple of the interval, the running sum is averaged into
-                    // slot i / interval - 1 and the sum restarts.
-                    if (i > 0 && i % resampleInterval == 0)
+                    // When i is the last bin of an interval, the running sum is averaged into
+                    // slot i / interval and the sum restarts.
+                    if ((i + 1) % resampleInterval == 0)
                     {
-                        resampled[i / resampleInterval - 1] = currentValue / resampleInterval;
+                        resampled[i / resampleInterval] = currentValue / resampleInterval;
                         currentValue = 0;
                     }
                 }
@@ -1027,6 +1030,7 @@ namespace NS_3D_Projection
                         }
                         RenderWnd.Render();
                     }));
+                    videoWriter.Dispose();
                     return;
                 }
                 vtkImageResize forceFrameSize = vtkImageResize.New();       // it is frustratingly common for this not to be the size of current render window...

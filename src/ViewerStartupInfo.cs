@@ -400,7 +400,7 @@ namespace NS_3D_Projection
                 PixelHeight = firstInfo.ImageHeightMicrons / firstInfo.PixelsHigh;      // microns
                 PixelZSpacing = firstInfo.ImageZStepMicrons;                            // microns
                 CameraSaturationLevel = firstInfo.SaturationLevel;
-                CameraDynamicRange = FigureDynamicRange(firstInfo.SaturationLevel);     // 8, 10, 12 or 16 bit image data
+                CameraDynamicRange = FigureDynamicRange(firstInfo.SaturationLevel, fileGen5Imgs[0]);     // 8, 10, 12 or 16 bit image data
                 ObjectiveMag = firstInfo.DisplayedObjectiveSize;
                 FullImageDims = new int[3]{ width, height, depthTotal };
                 ImageDimsBegin = new int[3]{ 1, 1, 1 };
@@ -445,7 +445,7 @@ namespace NS_3D_Projection
                 int bytesPerPixel = (CameraDynamicRange > 255) ? 2 : 1;
 
                 // SIZES
-                double imageBytes = volInfos[0].PixelsWide * volInfos[0].PixelsHigh * volInfos[0].ZStackTotal * bytesPerPixel;
+                double imageBytes = (double)volInfos[0].PixelsWide * volInfos[0].PixelsHigh * volInfos[0].ZStackTotal * bytesPerPixel;
                 double imageMB = imageBytes / (1024 * 1024);
                 double numMBVolData = (imageMB * volInfos[0].MeasurementTotal);
 
@@ -846,12 +846,13 @@ namespace NS_3D_Projection
             // CPU INFO
             try
             {
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from Win32_Processor");
-                using (ManagementObjectCollection.ManagementObjectEnumerator managementObjectEnum = searcher.Get().GetEnumerator())
+                using ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from Win32_Processor");
+                using ManagementObjectCollection results = searcher.Get();
+                using (ManagementObjectCollection.ManagementObjectEnumerator managementObjectEnum = results.GetEnumerator())
                 {
                     while (managementObjectEnum.MoveNext())
                     {
-                        ManagementObject managementObject = (ManagementObject)managementObjectEnum.Current;
+                        using ManagementObject managementObject = (ManagementObject)managementObjectEnum.Current;
                         uint descCores = 0, enabledCores = 0, defClockSpeed = 0, maxClockSpeed = 0, logProc = 0;
                         String descDeviceID = "", descVersion = "", descName = "", systemName = "";
 
@@ -904,12 +905,13 @@ namespace NS_3D_Projection
             // GPU INFO
             try
             {
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from Win32_VideoController");
-                using (ManagementObjectCollection.ManagementObjectEnumerator managementObjectEnum = searcher.Get().GetEnumerator())
+                using ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from Win32_VideoController");
+                using ManagementObjectCollection results = searcher.Get();
+                using (ManagementObjectCollection.ManagementObjectEnumerator managementObjectEnum = results.GetEnumerator())
                 {
                     while (managementObjectEnum.MoveNext())
                     {
-                        ManagementObject managementObject = (ManagementObject)managementObjectEnum.Current;
+                        using ManagementObject managementObject = (ManagementObject)managementObjectEnum.Current;
                         uint availVRAM = 0, bpp = 0;
                         ushort isAvailable = 0;
                         String caption = "", deviceID = "", driverVersion = "", systemName = "";
@@ -960,12 +962,13 @@ namespace NS_3D_Projection
             // OS INFO
             try
             {
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from Win32_OperatingSystem");
-                using (ManagementObjectCollection.ManagementObjectEnumerator managementObjectEnum = searcher.Get().GetEnumerator())
+                using ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from Win32_OperatingSystem");
+                using ManagementObjectCollection results = searcher.Get();
+                using (ManagementObjectCollection.ManagementObjectEnumerator managementObjectEnum = results.GetEnumerator())
                 {
                     while (managementObjectEnum.MoveNext())
                     {
-                        ManagementObject managementObject = (ManagementObject)managementObjectEnum.Current;
+                        using ManagementObject managementObject = (ManagementObject)managementObjectEnum.Current;
                         UInt64 freeRamInKB = 0;
                         foreach (var prop in managementObject.Properties)
                         {
@@ -992,15 +995,16 @@ namespace NS_3D_Projection
         /// Some bit-depths are simulated on our camera, and we have to know them to prevent clipping
         /// </summary>
         /// <param name="cameraSaturationLevel">From image metadata</param>
+        /// <param name="firstImageFile">The first good image of the first channel</param>
         /// <returns>Corrected saturation level</returns>
-        private int FigureDynamicRange(int cameraSaturationLevel)
+        private int FigureDynamicRange(int cameraSaturationLevel, String firstImageFile)
         {
             int dynamicRange;
             if (cameraSaturationLevel == 0)
             {
                 // See if another source in the image metadata has the camera saturation level set to a valid value instead
                 GenericVolumeInfo gvi = new GenericVolumeInfo();
-                if (FindAlternateCameraInfo(filesAllChannels[0, 0], ref gvi))
+                if (FindAlternateCameraInfo(firstImageFile, ref gvi))
                 {
                     cameraSaturationLevel = gvi.SaturationLevel;
                 }
@@ -1446,12 +1450,12 @@ namespace NS_3D_Projection
                                             doRead = true;
                                             break;
                                     }
+                                }
 
-                                    // Done with this node
-                                    if ((xmlReader.Name == "Camera") && (xmlReader.NodeType == XmlNodeType.EndElement))
-                                    {
-                                        isDone = false;
-                                    }
+                                // Done with this node
+                                if ((xmlReader.Name == "Camera") && (xmlReader.NodeType == XmlNodeType.EndElement))
+                                {
+                                    isDone = false;
                                 }
                             }
                         }

@@ -1,5 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.CodeDom.Compiler;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -39,11 +40,11 @@ namespace NS_3D_Projection.Views
 			// UnitsPerPixel is 0 and XPixels becomes infinite or NaN.
 			this.Region.Data =
 				Geometry.Parse(
-				  " M " + XOffset.ToString() + "," + YOffset.ToString()
-				  + " L " + XOffset.ToString() + "," + (YOffset + YPixels).ToString()
-				  + "   " + (XOffset + XPixels).ToString() + "," + (YOffset + YPixels).ToString()
-				  + "   " + (XOffset + XPixels).ToString() + "," + YOffset.ToString()
-				  + "   " + XOffset.ToString() + "," + YOffset.ToString()
+				  " M " + XOffset.ToString(CultureInfo.InvariantCulture) + "," + YOffset.ToString(CultureInfo.InvariantCulture)
+				  + " L " + XOffset.ToString(CultureInfo.InvariantCulture) + "," + (YOffset + YPixels).ToString(CultureInfo.InvariantCulture)
+				  + "   " + (XOffset + XPixels).ToString(CultureInfo.InvariantCulture) + "," + (YOffset + YPixels).ToString(CultureInfo.InvariantCulture)
+				  + "   " + (XOffset + XPixels).ToString(CultureInfo.InvariantCulture) + "," + YOffset.ToString(CultureInfo.InvariantCulture)
+				  + "   " + XOffset.ToString(CultureInfo.InvariantCulture) + "," + YOffset.ToString(CultureInfo.InvariantCulture)
 				);
 		}
 
@@ -61,11 +62,11 @@ namespace NS_3D_Projection.Views
 			float YEnd = p_nYEnd / UnitsPerPixel + YOffset;
 			this.Selection.Data =
 				Geometry.Parse(
-				  " M " + XBegin.ToString() + "," + YBegin.ToString()
-				  + " L " + XBegin.ToString() + "," + YEnd.ToString()
-				  + "   " + XEnd.ToString() + "," + YEnd.ToString()
-				  + "   " + XEnd.ToString() + "," + YBegin.ToString()
-				  + "   " + XBegin.ToString() + "," + YBegin.ToString()
+				  " M " + XBegin.ToString(CultureInfo.InvariantCulture) + "," + YBegin.ToString(CultureInfo.InvariantCulture)
+				  + " L " + XBegin.ToString(CultureInfo.InvariantCulture) + "," + YEnd.ToString(CultureInfo.InvariantCulture)
+				  + "   " + XEnd.ToString(CultureInfo.InvariantCulture) + "," + YEnd.ToString(CultureInfo.InvariantCulture)
+				  + "   " + XEnd.ToString(CultureInfo.InvariantCulture) + "," + YBegin.ToString(CultureInfo.InvariantCulture)
+				  + "   " + XBegin.ToString(CultureInfo.InvariantCulture) + "," + YBegin.ToString(CultureInfo.InvariantCulture)
 				);
 		}
 

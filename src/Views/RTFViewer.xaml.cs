@@ -13,15 +13,17 @@ namespace NS_3D_Projection.Views
         public RTFViewer(string p_strFilename)
         {
             InitializeComponent();
+            // Set before Show, so the window is centred on the owner that the caller gives it.
+            WindowStartupLocation = WindowStartupLocation.CenterOwner;
             // The help file is resolved next to the executable, not from the current directory.
             string strFilename = System.Windows.Forms.Application.StartupPath + "\\" + p_strFilename; ;
             try
             {
                 // Loading into the selection of an empty document inserts the whole RTF file.
-                rtfBox.Selection.Load(new System.IO.FileStream(strFilename,
+                using (System.IO.FileStream stream = new System.IO.FileStream(strFilename,
                                     System.IO.FileMode.Open,
-                                     System.IO.FileAccess.Read, System.IO.FileShare.Read),
-                        System.Windows.DataFormats.Rtf);
+                                     System.IO.FileAccess.Read, System.IO.FileShare.Read))
+                    rtfBox.Selection.Load(stream, System.Windows.DataFormats.Rtf);
             }
             catch (Exception ex)
             {
@@ -33,7 +35,7 @@ namespace NS_3D_Projection.Views
         void Window_Loaded(object sender, RoutedEventArgs e)
         {
             // Owner is assigned after construction and before Show, so it can be checked here in
-            // Loaded.
+            // Loaded; the window is already placed by then, as the constructor asked.
             if (this.Owner != null)
                 this.WindowStartupLocation = WindowStartupLocation.CenterOwner;
         }

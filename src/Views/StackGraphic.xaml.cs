@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -47,20 +48,20 @@ namespace NS_3D_Projection.Views
             float flBottomPlaneOffset = flMaxHeight - (flBottomPlane / p_nMax) * flMaxHeight;
 
             // Front Face
-            Front.Data = Geometry.Parse("M 0," + (flTopPlaneOffset + nLayerHeight).ToString() + " L70," + (flTopPlaneOffset + nLayerHeight).ToString() +
-                " 70," + (flBottomPlaneOffset + nLayerHeight).ToString() + " 0," + (flBottomPlaneOffset + nLayerHeight).ToString());
+            Front.Data = Geometry.Parse("M 0," + (flTopPlaneOffset + nLayerHeight).ToString(CultureInfo.InvariantCulture) + " L70," + (flTopPlaneOffset + nLayerHeight).ToString(CultureInfo.InvariantCulture) +
+                " 70," + (flBottomPlaneOffset + nLayerHeight).ToString(CultureInfo.InvariantCulture) + " 0," + (flBottomPlaneOffset + nLayerHeight).ToString(CultureInfo.InvariantCulture));
 
             // Top Face
-            Back.Data = Geometry.Parse("M 0," + (flTopPlaneOffset + nLayerHeight).ToString() + " L15," + flTopPlaneOffset.ToString() + " " +
-                "85," + flTopPlaneOffset.ToString());
+            Back.Data = Geometry.Parse("M 0," + (flTopPlaneOffset + nLayerHeight).ToString(CultureInfo.InvariantCulture) + " L15," + flTopPlaneOffset.ToString(CultureInfo.InvariantCulture) + " " +
+                "85," + flTopPlaneOffset.ToString(CultureInfo.InvariantCulture));
 
             // Right Face
-            Right.Data = Geometry.Parse("M 70," + (flTopPlaneOffset + nLayerHeight).ToString() + " L85, " + flTopPlaneOffset.ToString() + 
-                " 85," + flBottomPlaneOffset.ToString() + " 70," + (flBottomPlaneOffset + nLayerHeight).ToString());
+            Right.Data = Geometry.Parse("M 70," + (flTopPlaneOffset + nLayerHeight).ToString(CultureInfo.InvariantCulture) + " L85, " + flTopPlaneOffset.ToString(CultureInfo.InvariantCulture) + 
+                " 85," + flBottomPlaneOffset.ToString(CultureInfo.InvariantCulture) + " 70," + (flBottomPlaneOffset + nLayerHeight).ToString(CultureInfo.InvariantCulture));
 
             // Bottom Face
-           Bottom.Data = Geometry.Parse("M 0," + (flBottomPlaneOffset + nLayerHeight).ToString() + " L15," + flBottomPlaneOffset.ToString() + 
-               " 85," + flBottomPlaneOffset.ToString());
+           Bottom.Data = Geometry.Parse("M 0," + (flBottomPlaneOffset + nLayerHeight).ToString(CultureInfo.InvariantCulture) + " L15," + flBottomPlaneOffset.ToString(CultureInfo.InvariantCulture) + 
+               " 85," + flBottomPlaneOffset.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>

@@ -184,6 +184,7 @@ namespace Kitware.VTK
         public static vtkImagePlaneWidget New() { return new vtkImagePlaneWidget(); }
         public void SetInputConnection(vtkAlgorithmOutput input) { }
         public void SetPlaneOrientationToXAxes() { }
+        public void SetPlaneOrientationToYAxes() { }
         public void SetPlaneOrientationToZAxes() { }
         public int GetMiddleButtonAction() { return 0; }
         public void SetLeftButtonAction(int action) { }

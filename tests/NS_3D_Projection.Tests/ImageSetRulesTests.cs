@@ -178,11 +178,16 @@ namespace NS_3D_Projection.Tests
             }
         }
 
-        [Fact]
-        public void Memory_UnreadableFreeMemoryLocksTheLoadToAutoAtTheSmallestFactor()
+        [Theory]
+        [InlineData(8, 6, null)]
+        [InlineData(65536, 2, 8192)]
+        public void Memory_UnreadableFreeMemoryLocksTheLoadToAutoAtTheSmallestFactor(int p_width, int p_height, int? p_zStackTotal)
         {
             using (SolnefenSet set = new SolnefenSet())
             {
+                set.Width = p_width;
+                set.Height = p_height;
+                set.ZStackTotal = p_zStackTotal;
                 set.Write();
 
                 ViewerStartupInfo info = set.Gather(out bool ok);

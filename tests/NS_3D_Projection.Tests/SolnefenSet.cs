@@ -33,6 +33,8 @@ namespace NS_3D_Projection.Tests
         public int Slices = 3;
         public int Width = 8, Height = 6;
         public int SystemSaturation = 4095;
+        /// <summary>When set, the ZStackTotal that the image metadata gives in place of Slices.</summary>
+        public int? ZStackTotal;
         /// <summary>When set, the metadata also has a Camera section with this saturation level.</summary>
         public int? CameraSaturation;
         /// <summary>Whether the TIFFs carry the metadata XML.</summary>
@@ -79,15 +81,15 @@ namespace NS_3D_Projection.Tests
         private string Metadata(Channel p_channel)
         {
             return "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<MELLENIAImageMetaData Version=\"1.0\">\n" +
+                (CameraSaturation.HasValue ? $"  <Camera><SaturationLevel>{CameraSaturation}</SaturationLevel><Gain>1</Gain></Camera>\n" : "") +
                 $"  <System><SaturationLevel>{SystemSaturation}</SaturationLevel></System>\n" +
                 "  <ImageReference><Experiment>Experiment1</Experiment><Well>B2</Well><MeasurementTotal>1</MeasurementTotal>" +
-                $"<ZStackPosition>1</ZStackPosition><ZStackTotal>{Slices}</ZStackTotal><ZStackStepSizeMicrons>2.5</ZStackStepSizeMicrons></ImageReference>\n" +
+                $"<ZStackPosition>1</ZStackPosition><ZStackTotal>{ZStackTotal ?? Slices}</ZStackTotal><ZStackStepSizeMicrons>2.5</ZStackStepSizeMicrons></ImageReference>\n" +
                 $"  <ImageAcquisition><PixelWidth>{Width}</PixelWidth><PixelHeight>{Height}</PixelHeight>" +
                 "<ImageWidthMicrons>4</ImageWidthMicrons><ImageHeightMicrons>6</ImageHeightMicrons><DisplayedObjectiveSize>20x</DisplayedObjectiveSize>" +
                 $"<Channel Color=\"{p_channel.Name}\"><BrightField>{(p_channel.Brightfield ? "TRUE" : "FALSE")}</BrightField>" +
                 $"<RedStainFactor>{p_channel.Red}</RedStainFactor><GreenStainFactor>{p_channel.Green}</GreenStainFactor><BlueStainFactor>{p_channel.Blue}</BlueStainFactor></Channel>" +
                 "</ImageAcquisition>\n" +
-                (CameraSaturation.HasValue ? $"  <Camera><SaturationLevel>{CameraSaturation}</SaturationLevel></Camera>\n" : "") +
                 "</MELLENIAImageMetaData>\n";
         }
 
