@@ -295,7 +295,7 @@ namespace NS_3D_Projection
                 // gives 1000 steps with epsilon 4, and a range of 100 gives 50 steps with epsilon
                 // 2. A range below 2 makes epsilon larger than the range, so only the black point
                 // is added.
-                double epsilon = range / Math.Min(range / 2.0, 1000.0);
+                double epsilon = range / Math.Min(range / 2.0, ViewerConsts.gammaFunctionSteps);
                 double power = 0.0;
                 for (double adder = 0.0; adder <= range; adder += epsilon)
                 {
@@ -328,7 +328,7 @@ namespace NS_3D_Projection
             // sqrt(0.25 + 0.25 + 4) ≈ 2.12. The ray sample distance below is then 2.12 / 4 ≈ 0.53.
             double effectiveZRadios = Math.Sqrt(VoxelWidth * VoxelWidth + VoxelHeight * VoxelHeight + effectiveZZoom * effectiveZZoom);
             VolumeChannels[channelIndex].VtkVolProp.SetScalarOpacityUnitDistance(effectiveZRadios);
-            VolumeChannels[channelIndex].VtkVolMapper.SetSampleDistance((float)(effectiveZRadios / 4.0));
+            VolumeChannels[channelIndex].VtkVolMapper.SetSampleDistance((float)(effectiveZRadios / ViewerConsts.raySamplingFactor));
         }
         /// <summary>
         /// Builds the corner orientation axes, the three slice plane widgets and the outline box.
@@ -528,13 +528,13 @@ namespace NS_3D_Projection
                     tiffReader.SetOrientationType(4);
 
                     string imageFilename = info.GetImageFilename(info.ChannelIndex(iVol), iPlane);
-                    int scalarType = 5;    // unsigned short
+                    int scalarType = ViewerConsts.vtkUS;    // unsigned short
                     vtkImageData imgData = null;
                     // Files that cannot be read are only tolerated when their name equals the
                     // missing-image marker. Any other unreadable file aborts the whole load.
                     if (tiffReader.CanReadFile(imageFilename) == 0)
                     {
-                        if (imageFilename == "MissingOrBadImageString")
+                        if (imageFilename == ViewerConsts.imageMissing)
                         {
                             // probably an image plane that was off when the acquisition was snapped...
                             //  if we halted the performance upon encountering one image, the GUI would make little sense...
@@ -551,7 +551,7 @@ namespace NS_3D_Projection
                             // The placeholder is treated as already 8-bit when downscaling. That
                             // takes the plain unsigned char branch below instead of the rescale
                             // branch.
-                            scalarType = info.DownscaleToOneBytePerPixel ? 3 : 5;
+                            scalarType = info.DownscaleToOneBytePerPixel ? ViewerConsts.vtkUC : ViewerConsts.vtkUS;
                         }
                         else    // it is bad and unsupported, or it just doesn't exist...
                         {
@@ -593,7 +593,7 @@ namespace NS_3D_Projection
                     // Only 16-bit input is rescaled to 8 bits, with a scale of 255 / DynamicRange.
                     // For example, a DynamicRange of 4095 gives a scale of about 0.0623. Input
                     // that is already 8-bit passes through unscaled.
-                    if (info.DownscaleToOneBytePerPixel && scalarType != 3)
+                    if (info.DownscaleToOneBytePerPixel && scalarType != ViewerConsts.vtkUC)
                     {
                         // comptute a scale factor mapping this dynamic rage to char type's number of codes: 256 --> multiply by 255/DR
                         double extraScale = 255.0 / (double)DynamicRange;
@@ -603,7 +603,7 @@ namespace NS_3D_Projection
                         // spit out the correctly typed image...
                         imgCaster.SetOutputScalarTypeToUnsignedChar();
                     }
-                    else if (scalarType == 3)
+                    else if (scalarType == ViewerConsts.vtkUC)
                     {
                         // cast the image to the type we need to do a performance benefit subsample...
                         // at one byte per pixel the image output upon snapping was char type, don't make our life harder...
@@ -888,7 +888,7 @@ namespace NS_3D_Projection
                 // The version is read as two single digits at offsets 0 and 2 after any spaces.
                 // For example, "  4.5 ..." gives 4 and 5, and a two-digit part would be cut to its
                 // first digit.
-                int index = report.IndexOf("OpenGL version string:") + "OpenGL version string:".Length;
+                int index = report.IndexOf(ViewerConsts.openGLVersion) + ViewerConsts.openGLVersion.Length;
                 while (report[index] == ' ')
                 {
                     index++;

@@ -108,7 +108,7 @@ namespace NS_3D_Projection
             errors = "";
 
 			// Initialize a couple of default settings
-            DownsampleFactorAuto = 0.25;
+            DownsampleFactorAuto = ViewerConsts.defaultDownsample;
             DownsampleFactorCustom = DownsampleFactorAuto;
             DownscaleToOneBytePerPixel = true;
             PerformanceOptionSelected = LoadOption.Auto;
@@ -357,11 +357,11 @@ namespace NS_3D_Projection
                 for (int chIter = 0; chIter < filesAllChannels.GetLength(0); chIter++)
                 {
 					// Collect file paths for Gen5Volume
-                    fileGen5Imgs[chIter] = "MissingOrBadImageString";
+                    fileGen5Imgs[chIter] = ViewerConsts.imageMissing;
                     for (int zIter = 0; zIter < filesAllChannels.GetLength(1); zIter++)
                     {
                         fileGen5Imgs[chIter] = filesAllChannels[chIter, zIter];
-                        if (fileGen5Imgs[chIter] != "MissingOrBadImageString")
+                        if (fileGen5Imgs[chIter] != ViewerConsts.imageMissing)
                         {  // Image is good for loading this channel
                             break;
                         }
@@ -369,7 +369,7 @@ namespace NS_3D_Projection
 
 					// Make sure nothing precludes a user from loading what we've discovered;
 					// if bad or missing data found in all z-planes of a channel, display error and cancel load
-                    if (fileGen5Imgs[chIter] == "MissingOrBadImageString")
+                    if (fileGen5Imgs[chIter] == ViewerConsts.imageMissing)
                     {
                         errors += String.Format("No valid image data encountered in (zero-based) channel index {0}. Canceling load...\n", chIter);
                         FatalErrorCode = ViewerConsts.SceneFatalError.MissingOrBadImageError;
@@ -446,7 +446,7 @@ namespace NS_3D_Projection
 
                 // SIZES
                 double imageBytes = (double)volInfos[0].PixelsWide * volInfos[0].PixelsHigh * volInfos[0].ZStackTotal * bytesPerPixel;
-                double imageMB = imageBytes / (1024 * 1024);
+                double imageMB = imageBytes / ViewerConsts.megaFactor;
                 double numMBVolData = (imageMB * volInfos[0].MeasurementTotal);
 
                 if(GetSystemInfo())
@@ -479,19 +479,19 @@ namespace NS_3D_Projection
                     }
 
 					// Halve the factor until the volume fits the available memory
-                    double factor = 0.25;
-                    while ((availableGB - settings) < (factor * volCalc * extraMem) && factor >= 0.01)
+                    double factor = ViewerConsts.defaultDownsample;
+                    while ((availableGB - settings) < (factor * volCalc * extraMem) && factor >= ViewerConsts.minDownsample)
                     {
                         factor /= 2.0;
                     }
 
-                    if (factor <= 0.01)
+                    if (factor <= ViewerConsts.minDownsample)
                     {
                         // Limit met, warn user
                         PerformanceOptionWarn = true;
                     }
 
-                    DownsampleFactorAuto = Math.Max(factor, 0.01);
+                    DownsampleFactorAuto = Math.Max(factor, ViewerConsts.minDownsample);
                 }
             }
             else
@@ -727,7 +727,7 @@ namespace NS_3D_Projection
                                                                     break;
                                                                 case "FileName":
                                                                     String file = xmlReader.ReadElementContentAsString();
-                                                                    filesAllChannels[channelIndex, zIter] = (isMissingZplane) ? "MissingOrBadImageString" : folder + file;
+                                                                    filesAllChannels[channelIndex, zIter] = (isMissingZplane) ? ViewerConsts.imageMissing : folder + file;
                                                                     break;
                                                                 default:
                                                                     xmlReader.Read();
@@ -821,13 +821,13 @@ namespace NS_3D_Projection
 
 			foreach (GPUInfo gpu in gpuInfoList)
 			{
-				double VRAMGB = gpu.AdapterRAM / (1024.0 * 1024.0);
+				double VRAMMB = gpu.AdapterRAM / ViewerConsts.megaFactor;
 				String isAvailable = (gpu.Availability == 3) ? "Yes" : "No";
 				info += "GPU Info:\n===================\n";
 				info += "Caption: " + gpu.Caption + "\n";
 				info += "DeviceID: " + gpu.DeviceID + "\n";
 				info += String.Format("DriverVersion: {0}\nAvailable: {1}\nCurrentBPP: {2}\nAdapterRAM: {3}\n\n",
-					gpu.DriverVersion, isAvailable, gpu.CurrentBitsPerPixel, VRAMGB);
+					gpu.DriverVersion, isAvailable, gpu.CurrentBitsPerPixel, VRAMMB);
 			}
 
 			info += "System RAM available: " + AvailableGBSystemRAM.ToString("F1") + " GB\n";
