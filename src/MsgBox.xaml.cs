@@ -132,8 +132,6 @@ namespace NS_3D_Projection
             WaitText.Visibility = Visibility.Visible;
             MessageGrid.Background = System.Windows.Media.Brushes.Transparent;
             MessageGrid.Opacity = 0.6;
-            MessageGrid.Background = System.Windows.Media.Brushes.Transparent;
-            MessageGrid.Opacity = 0.6;
             Show();
         }
 

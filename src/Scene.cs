@@ -596,7 +596,7 @@ namespace NS_3D_Projection
                     if (info.DownscaleToOneBytePerPixel && scalarType != ViewerConsts.vtkUC)
                     {
                         // comptute a scale factor mapping this dynamic rage to char type's number of codes: 256 --> multiply by 255/DR
-                        double extraScale = 255.0 / (double)DynamicRange;
+                        double extraScale = 255.0 / DynamicRange;
                         // So far pretty good, doesn't look a ton different from subsampling the resolution, but the dark image areas are brighter.
                         imgCaster.SetScale(extraScale);
                         imgCaster.SetShift(127.5);   // seems backwards?
@@ -1053,8 +1053,7 @@ namespace NS_3D_Projection
                 // VTK rows start at the bottom and OpenCV rows at the top, so the image is flipped
                 // vertically.
                 Mat flippedMat = vtkPixelData.Flip(FlipMode.X);   // normally images are upside down in CV2...
-                Mat videoFrameMat = new Mat();
-                videoFrameMat = flippedMat.CvtColor(ColorConversionCodes.BGR2RGB);  // swap VTK's RGB channel order into OpenCV's BGR order
+                Mat videoFrameMat = flippedMat.CvtColor(ColorConversionCodes.BGR2RGB);  // swap VTK's RGB channel order into OpenCV's BGR order
                 // The frame is written before the camera turns, so the first frame shows the
                 // starting view.
                 videoWriter.Write(videoFrameMat);

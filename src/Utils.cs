@@ -222,8 +222,8 @@ namespace NS_3D_Projection
                         {
                             using (FileStream myFileStream = File.OpenRead(filename))
                             {
-                                // Deserialize the data and cast the object to the correct type
-                                oDeserializedObj = (object)myXmlSerializer.Deserialize(myFileStream);
+                                // Deserialize the data; the caller casts it to the type it asked for
+                                oDeserializedObj = myXmlSerializer.Deserialize(myFileStream);
                             }
                         }
                         catch (Exception ex)

@@ -290,9 +290,8 @@ namespace NS_3D_Projection
             {
                 return (filesAllChannels[availableChannelIndex, planeIndex]);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string exMsg = ex.Message;
                 return "";
             }
         }
@@ -587,8 +586,7 @@ namespace NS_3D_Projection
                             }
                             else
                             {
-                                String nodeName;
-                                switch (nodeName = xmlReader.Name)
+                                switch (xmlReader.Name)
                                 {
                                     case "Experiment":
                                         xmlReader.Read();
@@ -605,10 +603,9 @@ namespace NS_3D_Projection
                                             {
                                                 ExptName = Path.GetFileName(path);
                                             }
-                                            catch (ArgumentException aex)
+                                            catch (ArgumentException)
                                             {
                                                 // Path could not be parsed, use the full path in its place
-                                                string msg = aex.Message;
                                                 ExptName = path;
                                             }
                                         }
@@ -622,10 +619,10 @@ namespace NS_3D_Projection
                                         Well = xmlReader.ReadElementContentAsString();
                                         break;
                                     case "Channels":
-                                        channels = (int)(xmlReader.ReadElementContentAsInt());
+                                        channels = xmlReader.ReadElementContentAsInt();
                                         break;
                                     case "Slices":
-                                        slices = (int)(xmlReader.ReadElementContentAsInt());
+                                        slices = xmlReader.ReadElementContentAsInt();
                                         break;
                                     case "RefractiveCorrection":
                                         xmlReader.Read();
@@ -634,11 +631,11 @@ namespace NS_3D_Projection
                                             switch (xmlReader.Name)
                                             {
                                                 case "ImmersionIndex":
-                                                    RefrIndexImmersion = (double)(xmlReader.ReadElementContentAsDouble());
+                                                    RefrIndexImmersion = xmlReader.ReadElementContentAsDouble();
                                                     RefrIndexCustomImmersion = RefrIndexImmersion;
                                                     break;
                                                 case "SampleIndex":
-                                                    RefrIndexSample = (double)(xmlReader.ReadElementContentAsDouble());
+                                                    RefrIndexSample = xmlReader.ReadElementContentAsDouble();
                                                     RefrIndexCustomSample = RefrIndexSample;
                                                     break;
                                                 default:
@@ -655,15 +652,15 @@ namespace NS_3D_Projection
                                             if (xmlReader.HasAttributes)
                                             {
                                                 xmlReader.MoveToAttribute("Blue");
-                                                blue = (int)(xmlReader.ReadContentAsInt());
+                                                blue = xmlReader.ReadContentAsInt();
                                                 xmlReader.MoveToAttribute("Green");
-                                                green = (int)(xmlReader.ReadContentAsInt());
+                                                green = xmlReader.ReadContentAsInt();
                                                 xmlReader.MoveToAttribute("Red");
-                                                red = (int)(xmlReader.ReadContentAsInt());
+                                                red = xmlReader.ReadContentAsInt();
                                                 xmlReader.MoveToAttribute("Selected");
                                                 channelSelectionStatus = xmlReader.ReadContentAsBoolean() ? 1 : 0;
                                                 xmlReader.MoveToAttribute("ChannelIndex");
-                                                channelIndex = (int)(xmlReader.ReadContentAsInt());
+                                                channelIndex = xmlReader.ReadContentAsInt();
                                                 channelIndex--; // Zero-based
 
                                                 // Get folder path to all files from channel info
@@ -702,7 +699,7 @@ namespace NS_3D_Projection
                                                     if ((xmlReader.Name == "Image") && (xmlReader.IsStartElement()))
                                                     {
                                                         xmlReader.MoveToAttribute("Slice");
-                                                        if (((int)(xmlReader.ReadContentAsInt()) - 1) != zIter)
+                                                        if ((xmlReader.ReadContentAsInt() - 1) != zIter)
                                                         {
                                                             errors += "Image slice indices are not matching expectations in Solnefen xml. Aborting read.\n";
                                                             FatalErrorCode = ViewerConsts.SceneFatalError.MissingOrBadImageError;
@@ -1063,7 +1060,7 @@ namespace NS_3D_Projection
 				try
 				{
                     // Metadata (xml in tiff tag 270)
-                    metaString = (String)(image.GetField(TiffTag.IMAGEDESCRIPTION)[0].ToString());
+                    metaString = image.GetField(TiffTag.IMAGEDESCRIPTION)[0].ToString();
                     if (metaString == "")
                     {
                         errors += "Error extracting metadata information from " + targetFile + ".\n";
@@ -1127,11 +1124,10 @@ namespace NS_3D_Projection
 									if (doRead) isDone = xmlReader.Read();
 									if ((xmlReader.IsStartElement()) || (xmlReader.Name == "System"))
                                     {
-                                        String nodeName;
-                                        switch (nodeName = xmlReader.Name)
+                                        switch (xmlReader.Name)
                                         {
                                             case "SaturationLevel":
-                                                info.SaturationLevel = (int)(xmlReader.ReadElementContentAsInt());
+                                                info.SaturationLevel = xmlReader.ReadElementContentAsInt();
                                                 doRead = true;
                                                 break;
                                             default:
@@ -1160,67 +1156,67 @@ namespace NS_3D_Projection
                                         switch (xmlReader.Name)
                                         {
                                             case "Experiment":
-                                                info.ExptName = (String)(xmlReader.ReadElementContentAsString());
+                                                info.ExptName = xmlReader.ReadElementContentAsString();
                                                 doRead = false;
                                                 break;
                                             case "Plate":
-                                                info.Plate = (String)(xmlReader.ReadElementContentAsString());
+                                                info.Plate = xmlReader.ReadElementContentAsString();
                                                 doRead = false;
                                                 break;
                                             case "PlateType":
-                                                info.PlateType = (String)(xmlReader.ReadElementContentAsString());
+                                                info.PlateType = xmlReader.ReadElementContentAsString();
                                                 doRead = false;
                                                 break;
                                             case "ImageStatus":
-                                                info.ImageStatus = (String)(xmlReader.ReadElementContentAsString());
+                                                info.ImageStatus = xmlReader.ReadElementContentAsString();
                                                 doRead = false;
                                                 break;
                                             case "Vessel":
-                                                info.Vessel = (int)(xmlReader.ReadElementContentAsInt());
+                                                info.Vessel = xmlReader.ReadElementContentAsInt();
                                                 doRead = false;
                                                 break;
                                             case "Well":
-                                                info.Well = (String)(xmlReader.ReadElementContentAsString());
+                                                info.Well = xmlReader.ReadElementContentAsString();
                                                 doRead = false;
                                                 break;
                                             case "MeasurementIndex":
-                                                info.MeasurementIndex = (int)(xmlReader.ReadElementContentAsInt());
+                                                info.MeasurementIndex = xmlReader.ReadElementContentAsInt();
                                                 doRead = false;
                                                 break;
                                             case "MeasurementTotal":
-                                                info.MeasurementTotal = (int)(xmlReader.ReadElementContentAsInt());
+                                                info.MeasurementTotal = xmlReader.ReadElementContentAsInt();
                                                 doRead = false;
                                                 break;
                                             case "HorizontalIndex":
-                                                info.HorizontalIndex = (int)(xmlReader.ReadElementContentAsInt());
+                                                info.HorizontalIndex = xmlReader.ReadElementContentAsInt();
                                                 doRead = false;
                                                 break;
                                             case "HorizontalTotal":
-                                                info.HorizontalTotal = (int)(xmlReader.ReadElementContentAsInt());
+                                                info.HorizontalTotal = xmlReader.ReadElementContentAsInt();
                                                 doRead = false;
                                                 break;
                                             case "VerticalIndex":
-                                                info.VerticalIndex = (int)(xmlReader.ReadElementContentAsInt());
+                                                info.VerticalIndex = xmlReader.ReadElementContentAsInt();
                                                 doRead = false;
                                                 break;
                                             case "VerticalTotal":
-                                                info.VerticalTotal = (int)(xmlReader.ReadElementContentAsInt());
+                                                info.VerticalTotal = xmlReader.ReadElementContentAsInt();
                                                 doRead = false;
                                                 break;
                                             case "ZStackPosition":
-                                                info.ZStackPos = (int)(xmlReader.ReadElementContentAsInt());
+                                                info.ZStackPos = xmlReader.ReadElementContentAsInt();
                                                 doRead = false;
                                                 break;
                                             case "ZStackTotal":
-                                                info.ZStackTotal = (int)(xmlReader.ReadElementContentAsInt());
+                                                info.ZStackTotal = xmlReader.ReadElementContentAsInt();
                                                 doRead = false;
                                                 break;
                                             case "ZStackStepSizeMicrons":
-                                                info.ImageZStepMicrons = (Single)(xmlReader.ReadElementContentAsFloat());
+                                                info.ImageZStepMicrons = xmlReader.ReadElementContentAsFloat();
                                                 doRead = false;
                                                 break;
                                             case "KineticTimeMs":
-                                                info.KineticTimeMs = (Int64)(xmlReader.ReadElementContentAsLong());
+                                                info.KineticTimeMs = xmlReader.ReadElementContentAsLong();
                                                 doRead = false;
                                                 break;
                                             default:
@@ -1248,30 +1244,30 @@ namespace NS_3D_Projection
                                         switch (xmlReader.Name)
                                         {
                                             case "PixelWidth":
-                                                info.PixelsWide = (int)(xmlReader.ReadElementContentAsInt());
+                                                info.PixelsWide = xmlReader.ReadElementContentAsInt();
                                                 doRead = false;
                                                 break;
                                             case "PixelHeight":
-                                                info.PixelsHigh = (int)(xmlReader.ReadElementContentAsInt());
+                                                info.PixelsHigh = xmlReader.ReadElementContentAsInt();
                                                 doRead = false;
                                                 break;
                                             case "ImageWidthMicrons":
-                                                info.ImageWidthMicrons = (int)(xmlReader.ReadElementContentAsInt());
+                                                info.ImageWidthMicrons = xmlReader.ReadElementContentAsInt();
                                                 doRead = false;
                                                 break;
                                             case "ImageHeightMicrons":
-                                                info.ImageHeightMicrons = (int)(xmlReader.ReadElementContentAsInt());
+                                                info.ImageHeightMicrons = xmlReader.ReadElementContentAsInt();
                                                 doRead = false;
                                                 break;
                                             case "DisplayedObjectiveSize":
-                                                info.DisplayedObjectiveSize = (String)(xmlReader.ReadElementContentAsString());
+                                                info.DisplayedObjectiveSize = xmlReader.ReadElementContentAsString();
                                                 doRead = false;
                                                 break;
 											case "Channel":
 												if (xmlReader.HasAttributes)
 												{
 													xmlReader.MoveToAttribute("Color");
-													info.Color = (String)(xmlReader.ReadContentAsString());
+													info.Color = xmlReader.ReadContentAsString();
 												}
 
                                                 // BrightField, colors
@@ -1294,15 +1290,15 @@ namespace NS_3D_Projection
                                                                 doRead = false;
 																break;
 															case "RedStainFactor":
-                                                                info.RedFactor = (int)(xmlReader.ReadElementContentAsInt());
+                                                                info.RedFactor = xmlReader.ReadElementContentAsInt();
 																doRead = false;
 																break;
 															case "GreenStainFactor":
-                                                                info.GreenFactor = (int)(xmlReader.ReadElementContentAsInt());
+                                                                info.GreenFactor = xmlReader.ReadElementContentAsInt();
 																doRead = false;
 																break;
 															case "BlueStainFactor":
-                                                                info.BlueFactor = (int)(xmlReader.ReadElementContentAsInt());
+                                                                info.BlueFactor = xmlReader.ReadElementContentAsInt();
 																doRead = false;
 																break;
 															default:
@@ -1323,11 +1319,11 @@ namespace NS_3D_Projection
                                                 isDone = true;
                                                 break;
                                             case "BrightnessLevel":
-                                                info.Brightness = (int)(xmlReader.ReadElementContentAsInt());
+                                                info.Brightness = xmlReader.ReadElementContentAsInt();
                                                 doRead = false;
                                                 break;
                                             case "ContrastLevel":
-                                                info.Contrast = (int)(xmlReader.ReadElementContentAsInt());
+                                                info.Contrast = xmlReader.ReadElementContentAsInt();
                                                 doRead = false;
                                                 break;
                                             default:
@@ -1378,7 +1374,7 @@ namespace NS_3D_Projection
                 try
                 {
                     // Metadata (xml in tiff tag 270)
-                    metaString = (String)(image.GetField(TiffTag.IMAGEDESCRIPTION)[0].ToString());
+                    metaString = image.GetField(TiffTag.IMAGEDESCRIPTION)[0].ToString();
                     if (metaString == "")
                     {
                         errors += "Error extracting metadata information from " + targetFile + ".\n";
@@ -1439,11 +1435,10 @@ namespace NS_3D_Projection
                                 if (doRead) isDone = xmlReader.Read();
                                 if ((xmlReader.IsStartElement()))
                                 {
-                                    String nodeName;
-                                    switch (nodeName = xmlReader.Name)
+                                    switch (xmlReader.Name)
                                     {
                                         case "SaturationLevel":
-                                            info.SaturationLevel = (int)(xmlReader.ReadElementContentAsInt());
+                                            info.SaturationLevel = xmlReader.ReadElementContentAsInt();
                                             doRead = true;
                                             break;
                                         default:

@@ -353,7 +353,7 @@ namespace NS_3D_Projection.ViewModels
             {
                 // Dividing by the float Range keeps i / Range fractional, from just above 0 up to
                 // 1 across the span.
-                double x = Math.Pow((double)(i / Range), (1 / Gamma));
+                double x = Math.Pow(i / Range, (1 / Gamma));
                 GammaCurve += (GammaStartPixel + i).ToString() + "," + (GraphHeight - (x * GraphHeight)).ToString(CultureInfo.InvariantCulture) + " ";
             }
         }

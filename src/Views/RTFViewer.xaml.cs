@@ -16,7 +16,7 @@ namespace NS_3D_Projection.Views
             // Set before Show, so the window is centred on the owner that the caller gives it.
             WindowStartupLocation = WindowStartupLocation.CenterOwner;
             // The help file is resolved next to the executable, not from the current directory.
-            string strFilename = System.Windows.Forms.Application.StartupPath + "\\" + p_strFilename; ;
+            string strFilename = System.Windows.Forms.Application.StartupPath + "\\" + p_strFilename;
             try
             {
                 // Loading into the selection of an empty document inserts the whole RTF file.
@@ -25,9 +25,8 @@ namespace NS_3D_Projection.Views
                                      System.IO.FileAccess.Read, System.IO.FileShare.Read))
                     rtfBox.Selection.Load(stream, System.Windows.DataFormats.Rtf);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string strErrors = ex.Message;
                 rtfBox.Selection.Text = "Unable to locate help file.";
             }
         }

@@ -40,7 +40,7 @@ namespace NS_3D_Projection.Views
             // calculate top of the polygon
             float flTopPlane = p_nMax - p_nTop; // Number of layers above the top displayed layer
             // Y offset of top plane
-            float flTopPlaneOffset = (float)(flTopPlane / p_nMax) * nTotalHeight;
+            float flTopPlaneOffset = (flTopPlane / p_nMax) * nTotalHeight;
 
             // calculate bottom of the bottom plane
             float flBottomPlane = p_nBottom - 1; // Number of layers below the bottom displayed layer
