@@ -6,7 +6,7 @@ using NS_3D_Projection.Views;
 namespace NS_3D_Projection
 {
     /// <summary>
-    /// Interaction logic for LoadOptionWindow.xaml
+    /// Interaction logic for LoadOptionsWindow.xaml
     /// </summary>
     public partial class LoadOptionsWindow : Window
     {

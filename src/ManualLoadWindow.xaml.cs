@@ -19,7 +19,7 @@ namespace NS_3D_Projection
         /// initializes path display (cleared currently).
         /// </summary>
         /// <param name="wndMain"></param>
-		/// <see cref="FormMain"/>
+		/// <see cref="MainWindow"/>
 		public ManualLoadWindow(MainWindow wndMain, string gen5XMLPath, string author)
 		{
 			InitializeComponent();
@@ -45,25 +45,25 @@ namespace NS_3D_Projection
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-		/// <see cref="FormMain"/>
+		/// <see cref="MainWindow"/>
 		private void BeginLoad(object sender, RoutedEventArgs e)
         {
             string loader;
             if (m_selectedGen5XMLPath == null || m_selectedGen5XMLPath.Length < 5)
             {
-				m_wndMain.MessageUser("No valid Solnefen image set specified. Please locate a valid Solnefen xml metadata file.", ViewerConsts.Resources.ErrorManuaLoadInit);
+				m_wndMain.MessageUser("No valid Solnefen image set specified. Please locate a valid Solnefen xml metadata file.", ViewerConsts.Resources.ErrorManualLoadInit);
 				return;
             }
             if (!System.IO.File.Exists(m_selectedGen5XMLPath))
             {
-                m_wndMain.MessageUser("Solnefen image set was not found. Please select a valid Solnefen xml metadata file.", ViewerConsts.Resources.ErrorManuaLoadInit);
+                m_wndMain.MessageUser("Solnefen image set was not found. Please select a valid Solnefen xml metadata file.", ViewerConsts.Resources.ErrorManualLoadInit);
                 return;
             }
 
             loader = textBoxAuthor.Text;
             if (loader.Length == 0)
             {
-				m_wndMain.MessageUser("No user specified. Please provide a valid user.", ViewerConsts.Resources.ErrorManuaLoadInit);
+				m_wndMain.MessageUser("No user specified. Please provide a valid user.", ViewerConsts.Resources.ErrorManualLoadInit);
                 return;
             }
 
@@ -94,7 +94,7 @@ namespace NS_3D_Projection
         /// <param name="e"></param>
 		private void UIReset(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            m_wndMain.MessageUser(null, ViewerConsts.Resources.ErrorManuaLoadInit);
+            m_wndMain.MessageUser(null, ViewerConsts.Resources.ErrorManualLoadInit);
         }
 
         /// <summary>

@@ -63,7 +63,7 @@ namespace NS_3D_Projection
     
     public static class ViewerConsts
     {
-        public const int                daxChannels = 6;
+        public const int                maxChannels = 6;
         /// <summary>
         /// 1048576 is 1024 * 1024, so dividing a byte count by this gives mebibytes, e.g. 3145728
         /// bytes / megaFactor = 3.0.
@@ -86,7 +86,7 @@ namespace NS_3D_Projection
         /// </summary>
         public static class Resources
         {
-            public const string         ErrorManuaLoadInit = "Unable to start the load";
+            public const string         ErrorManualLoadInit = "Unable to start the load";
         }
 
         /// <summary>

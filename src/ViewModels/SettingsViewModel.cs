@@ -5,7 +5,7 @@ namespace NS_3D_Projection.ViewModels
         /// <summary>
         /// Six slots, all null until filled; nothing in this class creates them.
         /// </summary>
-        ChannelValues[] ChValues = new ChannelValues[6];
+        ChannelValues[] ChValues = new ChannelValues[ViewerConsts.maxChannels];
         public SettingsViewModel()
         {
 
