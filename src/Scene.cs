@@ -99,7 +99,7 @@ namespace NS_3D_Projection
                     RebuildLUT(channelIndex);
                 }).ContinueWith(antecedent =>
                 {
-                    // the biological condition, in this case, is our rendering thread...
+                    // Render on the UI thread, which owns the render window control
                     RenderWndCtrl.Invoke(new MethodInvoker(() =>
                     {
                         Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
@@ -140,7 +140,7 @@ namespace NS_3D_Projection
                     RebuildLUT(channelIndex);
                 }).ContinueWith(antecedent =>
                 {
-                    // the biological condition, in this case, is our rendering thread...
+                    // Render on the UI thread, which owns the render window control
                     RenderWndCtrl.Invoke(new MethodInvoker(() =>
                     {
                         Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
@@ -177,7 +177,7 @@ namespace NS_3D_Projection
                     RebuildLUT(channelIndex);
                 }).ContinueWith(antecedent =>
                 {
-                    // the biological condition, in this case, is our rendering thread...
+                    // Render on the UI thread, which owns the render window control
                     RenderWndCtrl.Invoke(new MethodInvoker(() =>
                     {
                         Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
@@ -277,16 +277,16 @@ namespace NS_3D_Projection
 
             // The channel color is converted from 0–255 bytes to the 0–1 range that AddRGBPoint
             // expects. For example, R = 255 gives 1.0.
-            double tri = VolumeChannels[channelIndex].ColorWhite.R / 255.0;
-            double trg = VolumeChannels[channelIndex].ColorWhite.G / 255.0;
-            double trb = VolumeChannels[channelIndex].ColorWhite.B / 255.0;
+            double trueRed = VolumeChannels[channelIndex].ColorWhite.R / 255.0;
+            double trueGreen = VolumeChannels[channelIndex].ColorWhite.G / 255.0;
+            double trueBlue = VolumeChannels[channelIndex].ColorWhite.B / 255.0;
 
             // A gamma within 0.01 of 1 is treated as linear. Two end points are enough and avoid
             // adding up to 1000 points.
             if (gamma > 0.99 && gamma < 1.01)
             {
                 rgb.AddRGBPoint(blackPt, 0, 0, 0);
-                rgb.AddRGBPoint(whitePt, tri, trg, trb);
+                rgb.AddRGBPoint(whitePt, trueRed, trueGreen, trueBlue);
             }
             else
             {
@@ -302,7 +302,7 @@ namespace NS_3D_Projection
                     // adder / range runs from 0 to 1, and raising it to 1 / gamma bends the ramp.
                     // With gamma 2, the midpoint gets 0.5^0.5 ≈ 0.71 of full color.
                     power = Math.Pow(adder / range, 1.0 / gamma);
-                    rgb.AddRGBPoint(blackPt + adder, power * tri, power * trg, power * trb);
+                    rgb.AddRGBPoint(blackPt + adder, power * trueRed, power * trueGreen, power * trueBlue);
                 }
             }
 
@@ -323,12 +323,12 @@ namespace NS_3D_Projection
         private void UpdateScalingSamplingDistance(int channelIndex)
         {
             // ZZoom is a percentage. 100 keeps the true Z spacing, and 150 stretches it by 1.5.
-            double effectiveZZoom = VoxelZDepth * (ZZoom / 100.0);
+            double effectiveZDepth = VoxelZDepth * (ZZoom / 100.0);
             // This is the voxel diagonal length. For example, 0.5 × 0.5 × 2 µm at 100 % gives
             // sqrt(0.25 + 0.25 + 4) ≈ 2.12. The ray sample distance below is then 2.12 / 4 ≈ 0.53.
-            double effectiveZRadios = Math.Sqrt(VoxelWidth * VoxelWidth + VoxelHeight * VoxelHeight + effectiveZZoom * effectiveZZoom);
-            VolumeChannels[channelIndex].VtkVolProp.SetScalarOpacityUnitDistance(effectiveZRadios);
-            VolumeChannels[channelIndex].VtkVolMapper.SetSampleDistance((float)(effectiveZRadios / ViewerConsts.raySamplingFactor));
+            double voxelDiagonal = Math.Sqrt(VoxelWidth * VoxelWidth + VoxelHeight * VoxelHeight + effectiveZDepth * effectiveZDepth);
+            VolumeChannels[channelIndex].VtkVolProp.SetScalarOpacityUnitDistance(voxelDiagonal);
+            VolumeChannels[channelIndex].VtkVolMapper.SetSampleDistance((float)(voxelDiagonal / ViewerConsts.raySamplingFactor));
         }
         /// <summary>
         /// Builds the corner orientation axes, the three slice plane widgets and the outline box.
@@ -359,11 +359,10 @@ namespace NS_3D_Projection
             WidgetOrient.InteractiveOff();
 
             // Time to make the plane sliders
-            vtkVolume alph = VolumeChannels[0].VtkVol;
+            vtkVolume firstVolume = VolumeChannels[0].VtkVol;
             vtkImageChangeInformation vtkImgInfo = VolumeChannels[0].VtkVolChangeInfo;
-            double[] originPoint = alph.GetOrigin();
-            double minX = alph.GetMinXBound(), maxX = alph.GetMaxXBound(), minY = alph.GetMinYBound();
-            double maxY = alph.GetMaxYBound(), minZ = alph.GetMinZBound(), maxZ = alph.GetMaxZBound();
+            double minX = firstVolume.GetMinXBound(), maxX = firstVolume.GetMaxXBound(), minY = firstVolume.GetMinYBound();
+            double maxY = firstVolume.GetMaxYBound(), minZ = firstVolume.GetMinZBound(), maxZ = firstVolume.GetMaxZBound();
 
             // Make the X image slice widget
             WidgetPlaneX = vtkImagePlaneWidget.New();

@@ -89,7 +89,6 @@ namespace Kitware.VTK
 
     public class vtkProp3D : vtkProp
     {
-        public double[] GetOrigin() { return new double[3]; }
         public double GetMinXBound() { return 0; }
         public double GetMaxXBound() { return 0; }
         public double GetMinYBound() { return 0; }
