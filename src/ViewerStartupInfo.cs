@@ -460,12 +460,12 @@ namespace NS_3D_Projection
 				}
 
                 // Available system RAM check - enough to load without clearing app's system reserved space?
-                double availableGB, settings, volCalc, extraMem;
+                double availableGB, reservedGB, volCalc, extraMem;
                 availableGB = AvailableGBSystemRAM;
                 volCalc = numMBVolData / 1024;
                 extraMem = 2.1;
-                settings = 1;
-                if( (availableGB - settings) < (volCalc * extraMem) )
+                reservedGB = 1;
+                if( (availableGB - reservedGB) < (volCalc * extraMem) )
                 {
                     // Force lower resolution load if insufficient memory
                     PerformanceOptionSelected = LoadOption.Auto;
@@ -479,7 +479,7 @@ namespace NS_3D_Projection
 
 					// Halve the factor until the volume fits the available memory
                     double factor = ViewerConsts.defaultDownsample;
-                    while ((availableGB - settings) < (factor * volCalc * extraMem) && factor >= ViewerConsts.minDownsample)
+                    while ((availableGB - reservedGB) < (factor * volCalc * extraMem) && factor >= ViewerConsts.minDownsample)
                     {
                         factor /= 2.0;
                     }
@@ -850,8 +850,8 @@ namespace NS_3D_Projection
                     while (managementObjectEnum.MoveNext())
                     {
                         using ManagementObject managementObject = (ManagementObject)managementObjectEnum.Current;
-                        uint descCores = 0, enabledCores = 0, defClockSpeed = 0, maxClockSpeed = 0, logProc = 0;
-                        String descDeviceID = "", descVersion = "", descName = "", systemName = "";
+                        uint descCores = 0, enabledCores = 0, curClockSpeed = 0, maxClockSpeed = 0, logProc = 0;
+                        String descDeviceID = "", descDescription = "", descName = "", systemName = "";
 
                         foreach (PropertyData prop in managementObject.Properties)
                         {
@@ -862,13 +862,13 @@ namespace NS_3D_Projection
                                     maxClockSpeed = (uint)prop.Value;
                                     break;
                                 case "CurrentClockSpeed":
-                                    defClockSpeed = (uint)prop.Value;
+                                    curClockSpeed = (uint)prop.Value;
                                     break;
                                 case "DeviceID":
                                     descDeviceID = (String)prop.Value;
                                     break;
                                 case "Description":
-                                    descVersion = (String)prop.Value;
+                                    descDescription = (String)prop.Value;
                                     break;
                                 case "Name":
                                     descName = (String)prop.Value;
@@ -888,7 +888,7 @@ namespace NS_3D_Projection
                             }
                         }
 
-                        CPUInfo cpu = new CPUInfo(descCores, enabledCores, defClockSpeed, maxClockSpeed, descDeviceID, descVersion, descName, systemName, logProc);
+                        CPUInfo cpu = new CPUInfo(descCores, enabledCores, curClockSpeed, maxClockSpeed, descDeviceID, descDescription, descName, systemName, logProc);
                         AddCPU(cpu);
                     }
                 }
@@ -910,7 +910,7 @@ namespace NS_3D_Projection
                     {
                         using ManagementObject managementObject = (ManagementObject)managementObjectEnum.Current;
                         uint availVRAM = 0, bpp = 0;
-                        ushort isAvailable = 0;
+                        ushort availability = 0;
                         String caption = "", deviceID = "", driverVersion = "", systemName = "";
                         foreach (var prop in managementObject.Properties)
                         {
@@ -925,7 +925,7 @@ namespace NS_3D_Projection
                                     availVRAM = (uint)(prop.Value ?? 0);
                                     break;
                                 case "Availability":
-                                    isAvailable = (ushort)(prop.Value ?? 0);
+                                    availability = (ushort)(prop.Value ?? 0);
                                     break;
                                 case "Caption":
                                     caption = (string)(prop.Value ?? "");
@@ -945,7 +945,7 @@ namespace NS_3D_Projection
                             }
                         }
 
-                        GPUInfo gpu = new GPUInfo(availVRAM, isAvailable, bpp, caption, deviceID, driverVersion, systemName);
+                        GPUInfo gpu = new GPUInfo(availVRAM, availability, bpp, caption, deviceID, driverVersion, systemName);
                         AddGPU(gpu);
                     }
                 }

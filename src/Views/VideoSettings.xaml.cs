@@ -10,24 +10,24 @@ namespace NS_3D_Projection.Views
     /// </summary>
     public partial class VideoSettings : Window
     {
-        Preferences AP;
+        Preferences AppPrefs;
         Window wParent;
 
         /// <summary>
-        /// AP keeps the caller's Preferences object, so radio and combo changes write straight into
-        /// it.
+        /// AppPrefs keeps the caller's Preferences object, so radio and combo changes write straight
+        /// into it.
         /// </summary>
         public VideoSettings(Window p_wParent, ref Preferences Pref)
         {
             InitializeComponent();
-            this.AP = Pref;
+            this.AppPrefs = Pref;
             this.wParent = p_wParent;
 
-            HiRes.IsChecked = AP.VideoInHiRes;
-            LoRes.IsChecked = !AP.VideoInHiRes;
+            HiRes.IsChecked = AppPrefs.VideoInHiRes;
+            LoRes.IsChecked = !AppPrefs.VideoInHiRes;
 
             // The combo indices must match the ComboBoxItem order in the XAML: Current, X, Y, Z.
-            switch (AP.VideoAxisOfRotation)
+            switch (AppPrefs.VideoAxisOfRotation)
             {
                 case ViewerConsts.SceneVideoSpinAxis.Current: cbAxis.SelectedIndex = 0;
                     break;
@@ -78,12 +78,12 @@ namespace NS_3D_Projection.Views
 
         private void HiRes_Checked(object sender, RoutedEventArgs e)
         {
-            AP.VideoInHiRes = true;
+            AppPrefs.VideoInHiRes = true;
         }
 
         private void LoRes_Checked(object sender, RoutedEventArgs e)
         {
-            AP.VideoInHiRes = false;
+            AppPrefs.VideoInHiRes = false;
         }
 
         /// <summary>
@@ -94,14 +94,14 @@ namespace NS_3D_Projection.Views
         {
             switch (cbAxis.SelectedIndex)
             {
-                case 1: AP.VideoAxisOfRotation = ViewerConsts.SceneVideoSpinAxis.X;
+                case 1: AppPrefs.VideoAxisOfRotation = ViewerConsts.SceneVideoSpinAxis.X;
                     break;
-                case 2: AP.VideoAxisOfRotation = ViewerConsts.SceneVideoSpinAxis.Y;
+                case 2: AppPrefs.VideoAxisOfRotation = ViewerConsts.SceneVideoSpinAxis.Y;
                     break;
-                case 3: AP.VideoAxisOfRotation = ViewerConsts.SceneVideoSpinAxis.Z;
+                case 3: AppPrefs.VideoAxisOfRotation = ViewerConsts.SceneVideoSpinAxis.Z;
                     break;
                 case 0:
-                default: AP.VideoAxisOfRotation = ViewerConsts.SceneVideoSpinAxis.Current;
+                default: AppPrefs.VideoAxisOfRotation = ViewerConsts.SceneVideoSpinAxis.Current;
                     break;
             }
         }
