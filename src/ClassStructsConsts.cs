@@ -23,11 +23,11 @@ namespace NS_3D_Projection
         //
 
         // Action Consts
-        internal const byte MELLENIA_ACTION_OK			= 0x00;
         /// <summary>
         /// In each group below, zero means success and any nonzero value is a distinct failure or
         /// status code.
         /// </summary>
+        internal const byte MELLENIA_ACTION_OK			= 0x00;
         internal const byte MELLENIA_ACTION_FAILED		= 0x01;
 
         // Check Serial Numbers
@@ -61,10 +61,10 @@ namespace NS_3D_Projection
         internal const byte MELLENIA_CANT_EXTEND_TRIAL	= 0x04;
 
         // Movie file format
-        internal const byte MELLENIA_MOVIE_FILE_FORMAT_WMV2  = 1;
         /// <summary>
         /// Movie container codes start at 1, so 0 matches no format.
         /// </summary>
+        internal const byte MELLENIA_MOVIE_FILE_FORMAT_WMV2  = 1;
         internal const byte MELLENIA_MOVIE_FILE_FORMAT_MPEG4 = 2;
 
 
@@ -72,11 +72,11 @@ namespace NS_3D_Projection
         //
         // These consts are used to look up Excel's version and security settings in the registry
         //
-        internal const string MELLENIA_ACCESS_VBOM_KEY				= "AccessVBOM";
         /// <summary>
         /// AccessVBOM and DontTrustInstalledFiles are value names read under the Office security
         /// key below.
         /// </summary>
+        internal const string MELLENIA_ACCESS_VBOM_KEY				= "AccessVBOM";
         internal const string MELLENIA_DONT_TRUST_INSTALLED_FILES	= "DontTrustInstalledFiles";
         /// <summary>
         /// This is a path under the classes root whose default value holds Excel's current version.
@@ -94,11 +94,11 @@ namespace NS_3D_Projection
         // These consts are used when storing left and right live clls images in the experiment's
         // image array
         //
-        internal const string MELLENIA_EXPORT_NAME_LIVE_CELLS_LEFT	= "Live Cells Left";
         /// <summary>
         /// These names label the left and right image entries in the experiment's image array.
         /// Lookups depend on the exact text, so keep them unchanged.
         /// </summary>
+        internal const string MELLENIA_EXPORT_NAME_LIVE_CELLS_LEFT	= "Live Cells Left";
         internal const string MELLENIA_EXPORT_NAME_LIVE_CELLS_RIGHT	= "Live Cells Right";
         internal const string MELLENIA_EXPORT_NAME_DEAD_CELLS_LEFT	= "Dead Cells Left";
         internal const string MELLENIA_EXPORT_NAME_DEAD_CELLS_RIGHT	= "Dead Cells Right";
@@ -109,11 +109,11 @@ namespace NS_3D_Projection
         //
         // These consts are used when appended to the "Live Cell/Dead Cell/NoMask" images 
         // while exporting a set of pictures to a folder.
-        internal const string MELLENIA_EXPORT_PICTURES_LIVE_CELLS	= "Live Cells_";
         /// <summary>
         /// Each of these prefixes is placed before a per-image suffix when pictures are exported to
         /// a folder. The trailing underscore separates the prefix from that suffix.
         /// </summary>
+        internal const string MELLENIA_EXPORT_PICTURES_LIVE_CELLS	= "Live Cells_";
         internal const string MELLENIA_EXPORT_PICTURES_DEAD_CELLS	= "Dead Cells_";
         internal const string MELLENIA_EXPORT_PICTURES_NOMASK_CELLS	= "No Mask_";
 
@@ -121,11 +121,11 @@ namespace NS_3D_Projection
         //
         // These consts are used to transfer data from the experiment protocol to display
         // in the ImageWell control.
-        internal const string MELLENIA_SLIDE_TYPE_EVE		= "Disposable";
         /// <summary>
         /// This slide type text comes from the experiment protocol and is shown in the ImageWell
         /// control.
         /// </summary>
+        internal const string MELLENIA_SLIDE_TYPE_EVE		= "Disposable";
         internal const string MELLENIA_SLIDE_TYPE_REUSABLE	= "Reusable";
     }
 }
