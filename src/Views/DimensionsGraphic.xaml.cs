@@ -1,5 +1,3 @@
-using System.Diagnostics.CodeAnalysis;
-using System.CodeDom.Compiler;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,6 +1,4 @@
 using System;
-using System.Diagnostics.CodeAnalysis;
-using System.CodeDom.Compiler;
 using System.Management;
 using System.Windows;
 using System.Windows.Controls;
