@@ -57,10 +57,10 @@ namespace NS_3D_Projection
                     // "B12".
                     string[] CoordParts = WellCoordinate.Split(' ');
                     // The row is the first letter's offset from 'A', so 'B' gives 1.
-                    p_byRow = Convert.ToByte(Convert.ToByte(Convert.ToChar(CoordParts[0].Substring(0, 1)) - Convert.ToChar(Convert.ToByte('A'))));
+                    p_byRow = Convert.ToByte(Convert.ToChar(CoordParts[0].Substring(0, 1)) - 'A');
                     // The digits after the letter are made one-based to zero-based, so "B12" gives
                     // column 11. A leading zero, as in "B01", is also accepted.
-                    p_byCol = Convert.ToByte(Convert.ToByte(Convert.ToInt16(CoordParts[0].Substring(1))) - Convert.ToByte(1));
+                    p_byCol = Convert.ToByte(Convert.ToByte(Convert.ToInt16(CoordParts[0].Substring(1))) - 1);
                 }
 
                 //
