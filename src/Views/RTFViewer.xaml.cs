@@ -31,14 +31,6 @@ namespace NS_3D_Projection.Views
             }
         }
 
-        void Window_Loaded(object sender, RoutedEventArgs e)
-        {
-            // Owner is assigned after construction and before Show, so it can be checked here in
-            // Loaded; the window is already placed by then, as the constructor asked.
-            if (this.Owner != null)
-                this.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-        }
-
         private void Window_MouseDown(object sender, MouseButtonEventArgs e)
         {
             if (e.ChangedButton == System.Windows.Input.MouseButton.Left)
